@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Bobs the first child up and down; adding x and z as a phase offset keeps neighbouring coins out
+/// of step.
+/// </summary>
+public class CoinMovement : MonoBehaviour
+{
+    void Update()
+    {
+        float x = transform.position.x;
+        float zx = x + transform.position.z;
+
+        transform.GetChild(0).transform.localPosition = (transform.up * Mathf.Sin(Time.time + zx) * 0.2f);
+    }
+}
