@@ -73,15 +73,15 @@ public class CoinCounter : MonoBehaviour
             spaceText.text = string.Empty;
         }
 
-        // Minutes use floor and seconds use ceil, so 59.2 seconds shows "00:60".
-        float minutes = Mathf.Floor(gameTime / 60);
+        // Both come from the time left rounded up to a whole second, so 59.2 seconds shows "01:00".
+        float minutes = Mathf.Floor(Mathf.Ceil(gameTime) / 60);
         string minutesString = minutes.ToString();
         if (minutes < 10)
         {
             minutesString = "0" + minutes.ToString();
         }
 
-        float secs = Mathf.Ceil(gameTime % 60);
+        float secs = Mathf.Ceil(gameTime) % 60;
         string secsString = secs.ToString();
         if (secs < 10)
         {

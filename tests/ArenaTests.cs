@@ -82,6 +82,14 @@ public class ArenaTests
     }
 
     [Fact]
+    public void ClockShowsOneMinuteNotSixtySeconds()
+    {
+        StartRound();
+        Play("1525");
+        Assert.Equal("01:00", Counter.timeUI.text);
+    }
+
+    [Fact]
     public void StopwatchHandShowsTimeLeftAndPulsesInTheLastSeconds()
     {
         StartRound();
