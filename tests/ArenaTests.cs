@@ -112,7 +112,7 @@ public class ArenaTests
         Play("1");
         int Face() => Array.IndexOf(Player(1).faces, Player(1).transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().sharedMaterial);
         int start = Face();
-        Play("10 Player Horizontal 1=1");
+        Play("6 Player Horizontal 1=1");
         Assert.Equal((start + 1) % 3, Face());
         Play("1 Player Horizontal 1=0.1", "1 Player Horizontal 1=1", "1", "1 Player Horizontal 1=1");
         Assert.Equal(start, Face());
