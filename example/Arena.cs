@@ -10,20 +10,21 @@ using UnityEngine.UI;
 /// </summary>
 public static class Arena
 {
-    static void Main()
+    static void Main(string[] args)
     {
-        Load();
+        Load(args.Contains("perspective"));
         for (string line; (line = Console.ReadLine()) != null;)
             Console.WriteLine(Play(line) ? Show() : "can't read \"" + line + "\", skipped");
     }
 
     /// <summary>
-    /// Registers the arena scene and loads it, with nothing held.
+    /// Registers the arena scene and loads it, with nothing held; a perspective rig has
+    /// CameraDirector in place of CameraControl.
     /// </summary>
-    public static void Load()
+    public static void Load(bool perspective = false)
     {
         Input.Release();
-        Engine.Register("Arena", Build);
+        Engine.Register("Arena", () => Build(perspective));
         Engine.Load("Arena");
     }
 
@@ -77,10 +78,10 @@ public static class Arena
                 + $", head {head.GetComponent<MeshRenderer>().sharedMaterial?.name ?? "plain"}, beam {(player.GetComponent<LineRenderer>().enabled ? "on" : "off")}"
                 + $" | top {top.position} tilt {top.GetChild(0).eulerAngles.z:F1}";
         }
-        return text + $"\nrig {counter.transform.parent.position}, camera size {Camera.main.orthographicSize:F2}";
+        return text + $"\nrig {counter.transform.parent.position}, camera {Camera.main.transform.position} size {Camera.main.orthographicSize:F2}";
     }
 
-    static void Build()
+    static void Build(bool perspective)
     {
         GameObject coin = Engine.Prefab("Coin");
         coin.tag = "Coin";
@@ -99,7 +100,10 @@ public static class Arena
 
         GameObject rig = new GameObject("Camera Rig");
         rig.transform.rotation = Quaternion.Euler(90, 0, 0);
-        rig.AddComponent<CameraControl>();
+        if (perspective)
+            rig.AddComponent<CameraDirector>().m_ZoomSpeed = 2;
+        else
+            rig.AddComponent<CameraControl>();
         new GameObject("Confetti").AddComponent<ParticleSystem>().transform.SetParent(rig.transform);
         GameObject view = new GameObject("Main Camera") { tag = "MainCamera" };
         view.transform.SetParent(rig.transform);

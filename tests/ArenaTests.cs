@@ -275,12 +275,10 @@ public class ArenaTests
     [Fact]
     public void PerspectiveRigPushesTheCameraBackBySize()
     {
-        StartRound();
+        Arena.Load(true);
+        Play("1", "1 Space", "100 Player Horizontal 2=1", "150");
         Transform rig = Camera.main.transform.parent;
-        rig.GetComponent<CameraControl>().enabled = false;
-        CameraDirector director = rig.gameObject.AddComponent<CameraDirector>();
-        director.m_ZoomSpeed = 2;
-        Play("100 Player Horizontal 2=1", "150");
+        CameraDirector director = rig.GetComponent<CameraDirector>();
         Vector3 desired = new Vector3(director.actors.Average(a => a.transform.position.x), 0, director.actors.Average(a => a.transform.position.z));
         Assert.True((rig.position - desired).magnitude < 0.01f);
         Assert.Equal(-2 * Size(director.actors, desired, 1), Camera.main.transform.position.z, 2);
