@@ -62,8 +62,7 @@ namespace UnityEngine
             int end = objects.Count;
             for (int i = first; i < end; i++)
                 if (objects[i].Live)
-                    foreach (MonoBehaviour b in objects[i].components.OfType<MonoBehaviour>().ToArray())
-                        b.Send("Awake");
+                    objects[i].Tell("Awake");
         }
 
         /// <summary>

@@ -103,6 +103,15 @@ namespace UnityEngine
             return copy;
         }
 
+        /// <summary>
+        /// Sends a message to every behaviour on the object, enabled or not.
+        /// </summary>
+        internal void Tell(string message, params object[] args)
+        {
+            foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToArray())
+                b.Send(message, args);
+        }
+
         internal void Kill()
         {
             destroyed = true;

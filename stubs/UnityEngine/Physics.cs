@@ -59,7 +59,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Moves the bodies, then sends OnCollisionEnter to both objects of a pair, one of them a
-        /// body, when they start touching and OnCollisionExit when they part.
+        /// body, when they start touching and OnCollisionExit when they part; contacts reach disabled
+        /// behaviours too, as in the engine.
         /// </summary>
         internal static void Step()
         {
@@ -75,19 +76,10 @@ namespace UnityEngine
                     if (touches ? touching.Add((a, b)) : touching.Remove((a, b)))
                     {
                         string message = touches ? "OnCollisionEnter" : "OnCollisionExit";
-                        Tell(a.gameObject, message, b.gameObject);
-                        Tell(b.gameObject, message, a.gameObject);
+                        a.gameObject.Tell(message, new Collision { gameObject = b.gameObject });
+                        b.gameObject.Tell(message, new Collision { gameObject = a.gameObject });
                     }
                 }
-        }
-
-        /// <summary>
-        /// Contacts reach disabled behaviours too, as in the engine.
-        /// </summary>
-        static void Tell(GameObject to, string message, GameObject other)
-        {
-            foreach (MonoBehaviour b in to.components.OfType<MonoBehaviour>().ToArray())
-                b.Send(message, new Collision { gameObject = other });
         }
 
         /// <summary>
