@@ -247,6 +247,12 @@ public class ArenaTests
         Assert.Equal(coins + 6, Coins);
     }
 
+    /// <summary>
+    /// The targets' average on the ground, with x scaled as the rig scales it.
+    /// </summary>
+    static Vector3 Centre(List<GameObject> actors, float xScale) =>
+        new Vector3(actors.Average(a => a.transform.position.x) * xScale, 0, actors.Average(a => a.transform.position.z));
+
     static float Size(List<GameObject> actors, Vector3 desired, float aspect) =>
         Math.Max(actors.Max(a => Math.Max(Math.Abs(a.transform.position.z - desired.z), Math.Abs(a.transform.position.x - desired.x) / aspect)) + 4, 6.5f);
 
@@ -258,7 +264,7 @@ public class ArenaTests
         Camera camera = Camera.main;
         Transform rig = camera.transform.parent;
         CameraControl control = rig.GetComponent<CameraControl>();
-        Vector3 desired = new Vector3(control.actors.Average(a => a.transform.position.x) / 2, 0, control.actors.Average(a => a.transform.position.z));
+        Vector3 desired = Centre(control.actors, 0.5f);
         Assert.Equal(4, control.actors.Count);
         Assert.True((rig.position - desired).magnitude < 0.01f);
         Assert.Equal(Size(control.actors, desired, camera.aspect), camera.orthographicSize, 2);
@@ -267,7 +273,7 @@ public class ArenaTests
 
         Play("30 Player Horizontal 1=-1");
         control.SetStartPositionAndSize();
-        desired = new Vector3(control.actors.Average(a => a.transform.position.x) / 2, 0, control.actors.Average(a => a.transform.position.z));
+        desired = Centre(control.actors, 0.5f);
         Assert.True(rig.position == desired);
         Assert.Equal(Size(control.actors, desired, camera.aspect), camera.orthographicSize, 4);
     }
@@ -279,7 +285,7 @@ public class ArenaTests
         Play("1", "1 Space", "100 Player Horizontal 2=1", "150");
         Transform rig = Camera.main.transform.parent;
         CameraDirector director = rig.GetComponent<CameraDirector>();
-        Vector3 desired = new Vector3(director.actors.Average(a => a.transform.position.x), 0, director.actors.Average(a => a.transform.position.z));
+        Vector3 desired = Centre(director.actors, 1);
         Assert.True((rig.position - desired).magnitude < 0.01f);
         Assert.Equal(-2 * Size(director.actors, desired, 1), Camera.main.transform.position.z, 2);
     }
