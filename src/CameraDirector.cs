@@ -50,8 +50,10 @@ public class CameraDirector : MonoBehaviour
         foreach (GameObject actor in foundActors)
         {
             actors.Add(actor);
-            // Each player and its top are both framed; the list is rebuilt every fixed step.
-            actors.Add(actor.GetComponent<PlayerMovement>().topObject);
+            // Each player and its top are both framed, a top once it is spawned; the list is
+            // rebuilt every fixed step.
+            if (actor.GetComponent<PlayerMovement>().topObject)
+                actors.Add(actor.GetComponent<PlayerMovement>().topObject);
         }
     }
 

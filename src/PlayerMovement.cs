@@ -100,8 +100,9 @@ public class PlayerMovement : MonoBehaviour
                 
                 buttonPressed = true;
                 // Adding faces.Length before the modulo keeps the index from going negative; with
-                // 4 faces, index 0 and input -1 give 3.
-                faceId = Mathf.RoundToInt(Mathf.Max(0, (faces.Length + faceId + horizontal) % faces.Length));
+                // 4 faces, index 0 and input -1 give 3. Rounding before the modulo wraps index 3
+                // and input 0.6 to 0.
+                faceId = Mathf.RoundToInt(Mathf.Max(0, faces.Length + faceId + horizontal)) % faces.Length;
            
         }
             transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().sharedMaterial = faces[faceId];

@@ -120,6 +120,11 @@ public class ArenaTests
         Assert.Equal(start, Face());
         Play("1", "1 Player Horizontal 1=-1");
         Assert.Equal((start + 2) % 3, Face());
+
+        while (Face() != 2)
+            Play("1", "1 Player Horizontal 1=1");
+        Play("1", "1 Player Horizontal 1=0.6");
+        Assert.Equal(0, Face());
     }
 
     [Fact]
@@ -276,7 +281,17 @@ public class ArenaTests
         desired = Centre(control.actors, 0.5f);
         Assert.True(rig.position == desired);
         Assert.Equal(Size(control.actors, desired, camera.aspect), camera.orthographicSize, 4);
+
+        PlayerWithoutTop();
+        Play("1");
+        Assert.Equal(5, control.actors.Count);
     }
+
+    /// <summary>
+    /// A player whose movement has not started, so its top is not spawned.
+    /// </summary>
+    static void PlayerWithoutTop() =>
+        new GameObject("Player 3") { tag = "Player" }.AddComponent<PlayerMovement>().enabled = false;
 
     [Fact]
     public void PerspectiveRigPushesTheCameraBackBySize()
@@ -288,5 +303,9 @@ public class ArenaTests
         Vector3 desired = Centre(director.actors, 1);
         Assert.True((rig.position - desired).magnitude < 0.01f);
         Assert.Equal(-2 * Size(director.actors, desired, 1), Camera.main.transform.position.z, 2);
+
+        PlayerWithoutTop();
+        Play("1");
+        Assert.Equal(5, director.actors.Count);
     }
 }
