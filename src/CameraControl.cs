@@ -62,8 +62,9 @@ public class CameraControl : MonoBehaviour
             actors.Add(actor);
             // Each player contributes itself and its top, so two players give four targets; a
             // player whose top is not yet spawned adds only itself.
-            if (actor.GetComponent<PlayerMovement>().topObject)
-                actors.Add(actor.GetComponent<PlayerMovement>().topObject);
+            GameObject top = actor.GetComponent<PlayerMovement>().topObject;
+            if (top)
+                actors.Add(top);
         }
     }
 

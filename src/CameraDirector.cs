@@ -52,8 +52,9 @@ public class CameraDirector : MonoBehaviour
             actors.Add(actor);
             // Each player and its top are both framed, a top once it is spawned; the list is
             // rebuilt every fixed step.
-            if (actor.GetComponent<PlayerMovement>().topObject)
-                actors.Add(actor.GetComponent<PlayerMovement>().topObject);
+            GameObject top = actor.GetComponent<PlayerMovement>().topObject;
+            if (top)
+                actors.Add(top);
         }
     }
 
