@@ -8,9 +8,8 @@ public class CoinMovement : MonoBehaviour
 {
     void Update()
     {
-        float x = transform.position.x;
-        float zx = x + transform.position.z;
+        float phase = transform.position.x + transform.position.z;
 
-        transform.GetChild(0).transform.localPosition = (transform.up * Mathf.Sin(Time.time + zx) * 0.2f);
+        transform.GetChild(0).transform.localPosition = (transform.up * Mathf.Sin(Time.time + phase) * 0.2f);
     }
 }

@@ -31,8 +31,7 @@ public class TopMovement : MonoBehaviour
             float horizontalSpeed = horizontal * speed;
             float verticalSpeed = vertical * speed;
 
-            Vector3 direction = Vector3.zero;
-            direction = horizontalSpeed * Vector3.right + verticalSpeed * Vector3.forward;
+            Vector3 direction = horizontalSpeed * Vector3.right + verticalSpeed * Vector3.forward;
             if (direction.magnitude > speed)
             {
                 direction = direction.normalized * speed;
