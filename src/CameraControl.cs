@@ -39,11 +39,11 @@ public class CameraControl : MonoBehaviour
 
     private void Rotate()
     {
-        Quaternion frotation = m_Camera.transform.rotation;
+        Quaternion newRotation = m_Camera.transform.rotation;
         // Writes the raw y component of the quaternion, not an Euler angle, so the tilt grows with
         // x and is not normalized; keep m_Rotation small.
-        frotation.y = m_DesiredPosition.x * m_Rotation;
-        m_Camera.transform.rotation = frotation;
+        newRotation.y = m_DesiredPosition.x * m_Rotation;
+        m_Camera.transform.rotation = newRotation;
 
         Vector3 newPosition = m_Camera.transform.position;
         // Mirrors the desired x onto the child camera; with the rig at x = 5 the child sits at x =
