@@ -268,19 +268,19 @@ public class PlayerMovement : MonoBehaviour
         if(cooldown >= 3 && col.transform.GetComponent<IsTop>() && col.gameObject != topObject)
         {
             Debug.Log("TOT HIER");
-            int x = 3;
-            // Losing 3 is capped at the current score; at score 1, x becomes 1 and only one coin
-            // drops.
-            score -= x;
+            int lostCoins = 3;
+            // Losing 3 is capped at the current score; at score 1, lostCoins becomes 1 and only one
+            // coin drops.
+            score -= lostCoins;
             if(score < 0)
             {
-                x += score;
+                lostCoins += score;
                 score = 0;
             }
-            Debug.Log(x);
+            Debug.Log(lostCoins);
             coinCounter.GetComponent<Text>().text = score.ToString();
 
-            for (int i = 0; i < x; i++)
+            for (int i = 0; i < lostCoins; i++)
             {
                 GameObject coin = Instantiate(coinPrefab, transform.position, Quaternion.identity);
                 // Random.Range with ints returns -10 to 9, so the spread leans slightly to one
