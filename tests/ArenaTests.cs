@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job of the game, played in the example's arena through typed input lines.
+/// Each part of the game, played in the example's arena through typed input lines.
 /// </summary>
 public class ArenaTests
 {
